@@ -34,9 +34,9 @@ namespace Obrotro.GroupPolicy.Utilities
             if (iMaskSplit != -1)
             {
                 int mask = Int32.Parse(range.Substring(iMaskSplit + 1), CultureInfo.CurrentCulture);
-                start = IPRange.ToBytes(range.Substring(0, iMaskSplit));
-                start = IPRange.MinValue(start, mask);
-                end = IPRange.MaxValue(start, mask);
+                byte[] address = IPAddress.Parse(range.Substring(0, iMaskSplit)).GetAddressBytes();
+                start = IPRange.MinValue(address, mask);
+                end = IPRange.MaxValue(address, mask);
             }
             else if (range.Contains(':') == true)
             {
@@ -131,7 +131,8 @@ namespace Obrotro.GroupPolicy.Utilities
 
         /// <summary>
         /// The first wholeBytes bytes are copied unchanged. If the mask covers the whole array,
-        /// nothing else is touched.
+        /// nothing else is touched. Leading zero bytes are dropped from the result, as ToBytes
+        /// drops them.
         /// </summary>
         private static byte[] Mask(byte[] address, int wholeBytes, Func<byte, int> maskMiddle, byte fill)
         {
@@ -149,7 +150,7 @@ namespace Obrotro.GroupPolicy.Utilities
                 }
             }
 
-            return result;
+            return result.SkipWhile(b => b == 0).ToArray();
         }
     }
 }

@@ -1,0 +1,8 @@
+namespace Obrotro.GroupPolicy.Utilities.Workers
+{
+    public enum LiveMode
+    {
+        None,
+        CollectionContents
+    }
+}
