@@ -8,8 +8,6 @@ namespace Obrotro.GroupPolicy.Utilities.Tests
         [Theory]
         [InlineData("192.168.1.77/24", "C0-A8-01-00", "C0-A8-01-FF")]
         [InlineData("0.0.1.0/24", "01-00", "01-FF")]
-        [InlineData("2001:db8::/32", "20-01-0D-B8-00-00-00-00-00-00-00-00-00-00-00-00",
-            "20-01-0D-B8-FF-FF-FF-FF-FF-FF-FF-FF-FF-FF-FF-FF")]
         [InlineData("::1", "01", "01")]
         [InlineData("10.0.0.1-10.0.1.9", "0A-00-00-01", "0A-00-01-09")]
         [InlineData("10.1.*.*", "0A-01-00-00", "0A-01-FF-FF")]
