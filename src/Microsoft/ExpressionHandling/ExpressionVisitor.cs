@@ -37,7 +37,7 @@ namespace Microsoft.ExpressionHandling
                 case ExpressionType.Not:
                 case ExpressionType.Quote:
                 case ExpressionType.TypeAs:
-                    return VisitUnary((UnaryExpression) (object) exp);
+                    return VisitUnary((UnaryExpression) exp);
                 case ExpressionType.Add:
                 case ExpressionType.AddChecked:
                 case ExpressionType.And:
@@ -61,32 +61,32 @@ namespace Microsoft.ExpressionHandling
                 case ExpressionType.RightShift:
                 case ExpressionType.Subtract:
                 case ExpressionType.SubtractChecked:
-                    return VisitBinary((BinaryExpression) (object) exp);
+                    return VisitBinary((BinaryExpression) exp);
                 case ExpressionType.TypeIs:
-                    return VisitTypeIs((TypeBinaryExpression) (object) exp);
+                    return VisitTypeIs((TypeBinaryExpression) exp);
                 case ExpressionType.Conditional:
-                    return VisitConditional((ConditionalExpression) (object) exp);
+                    return VisitConditional((ConditionalExpression) exp);
                 case ExpressionType.Constant:
-                    return VisitConstant((ConstantExpression) (object) exp);
+                    return VisitConstant((ConstantExpression) exp);
                 case ExpressionType.Parameter:
-                    return VisitParameter((ParameterExpression) (object) exp);
+                    return VisitParameter((ParameterExpression) exp);
                 case ExpressionType.MemberAccess:
-                    return VisitMemberAccess((MemberExpression) (object) exp);
+                    return VisitMemberAccess((MemberExpression) exp);
                 case ExpressionType.Call:
-                    return VisitMethodCall((MethodCallExpression) (object) exp);
+                    return VisitMethodCall((MethodCallExpression) exp);
                 case ExpressionType.Lambda:
-                    return VisitLambda((LambdaExpression) (object) exp);
+                    return VisitLambda((LambdaExpression) exp);
                 case ExpressionType.New:
-                    return VisitNew((NewExpression) (object) exp);
+                    return VisitNew((NewExpression) exp);
                 case ExpressionType.NewArrayInit:
                 case ExpressionType.NewArrayBounds:
-                    return VisitNewArray((NewArrayExpression) (object) exp);
+                    return VisitNewArray((NewArrayExpression) exp);
                 case ExpressionType.Invoke:
-                    return VisitInvocation((InvocationExpression) (object) exp);
+                    return VisitInvocation((InvocationExpression) exp);
                 case ExpressionType.MemberInit:
-                    return VisitMemberInit((MemberInitExpression) (object) exp);
+                    return VisitMemberInit((MemberInitExpression) exp);
                 case ExpressionType.ListInit:
-                    return VisitListInit((ListInitExpression) (object) exp);
+                    return VisitListInit((ListInitExpression) exp);
                 default:
                     throw new ArgumentException(
                         string.Format(CultureInfo.CurrentUICulture, "Unhandled expression type: '{0}'",
@@ -103,11 +103,11 @@ namespace Microsoft.ExpressionHandling
             switch (bindingType)
             {
                 case MemberBindingType.Assignment:
-                    return VisitMemberAssignment((MemberAssignment) (object) binding);
+                    return VisitMemberAssignment((MemberAssignment) binding);
                 case MemberBindingType.MemberBinding:
-                    return VisitMemberMemberBinding((MemberMemberBinding) (object) binding);
+                    return VisitMemberMemberBinding((MemberMemberBinding) binding);
                 case MemberBindingType.ListBinding:
-                    return VisitMemberListBinding((MemberListBinding) (object) binding);
+                    return VisitMemberListBinding((MemberListBinding) binding);
                 default:
                     throw new ArgumentException(string.Format(CultureInfo.CurrentUICulture,
                         "Unhandled binding type '{0}'",
@@ -118,7 +118,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual ElementInit VisitElementInitializer(ElementInit initializer)
         {
             ReadOnlyCollection<Expression> arguments = VisitExpressionList(initializer.Arguments);
-            if ((object) arguments != (object) initializer.Arguments)
+            if (arguments != initializer.Arguments)
                 return Expression.ElementInit(initializer.AddMethod, arguments);
             return initializer;
         }
@@ -126,7 +126,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual Expression VisitUnary(UnaryExpression u)
         {
             Expression operand = Visit(u.Operand);
-            if ((object) operand != (object) u.Operand)
+            if (operand != u.Operand)
                 return Expression.MakeUnary(u.NodeType, operand, u.Type, u.Method);
             return u;
         }
@@ -139,13 +139,13 @@ namespace Microsoft.ExpressionHandling
             Expression left = Visit(b.Left);
             Expression right = Visit(b.Right);
             Expression conversion = Visit(b.Conversion);
-            if (((object) left != (object) b.Left) || ((object) right != (object) b.Right) ||
-                ((object) conversion != (object) b.Conversion))
+            if ((left != b.Left) || (right != b.Right) ||
+                (conversion != b.Conversion))
             {
                 // MakeBinary takes no conversion lambda here, so a Coalesce that had one is
                 // rebuilt through Expression.Coalesce to keep it.
                 if ((b.NodeType == ExpressionType.Coalesce) && (b.Conversion != null))
-                    return Expression.Coalesce(left, right, (object) conversion as LambdaExpression);
+                    return Expression.Coalesce(left, right, conversion as LambdaExpression);
                 // The rebuild keeps the original node type, lifting and operator method.
                 return Expression.MakeBinary(b.NodeType, left, right, b.IsLiftedToNull, b.Method);
             }
@@ -155,7 +155,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual Expression VisitTypeIs(TypeBinaryExpression b)
         {
             Expression expression = Visit(b.Expression);
-            if ((object) expression != (object) b.Expression)
+            if (expression != b.Expression)
                 return Expression.TypeIs(expression, b.TypeOperand);
             return b;
         }
@@ -173,8 +173,8 @@ namespace Microsoft.ExpressionHandling
             Expression test = Visit(c.Test);
             Expression ifTrue = Visit(c.IfTrue);
             Expression ifFalse = Visit(c.IfFalse);
-            if (((object) test != (object) c.Test) || ((object) ifTrue != (object) c.IfTrue) ||
-                ((object) ifFalse != (object) c.IfFalse))
+            if ((test != c.Test) || (ifTrue != c.IfTrue) ||
+                (ifFalse != c.IfFalse))
                 return Expression.Condition(test, ifTrue, ifFalse);
             return c;
         }
@@ -187,7 +187,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual Expression VisitMemberAccess(MemberExpression m)
         {
             Expression expression = Visit(m.Expression);
-            if ((object) expression != (object) m.Expression)
+            if (expression != m.Expression)
                 return Expression.MakeMemberAccess(expression, m.Member);
             return m;
         }
@@ -200,7 +200,7 @@ namespace Microsoft.ExpressionHandling
         {
             Expression target = Visit(m.Object);
             IEnumerable<Expression> arguments = VisitExpressionList(m.Arguments);
-            if (((object) target != (object) m.Object) || ((object) arguments != (object) m.Arguments))
+            if ((target != m.Object) || (arguments != m.Arguments))
                 return Expression.Call(target, m.Method, arguments);
             return m;
         }
@@ -221,7 +221,7 @@ namespace Microsoft.ExpressionHandling
                 Expression visited = Visit(original[index]);
                 if (list != null)
                     list.Add(visited);
-                else if ((object) visited != (object) original[index])
+                else if (visited != original[index])
                 {
                     list = new List<Expression>(count);
                     for (int j = 0; j < index; j++)
@@ -239,7 +239,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual MemberAssignment VisitMemberAssignment(MemberAssignment assignment)
         {
             Expression expression = Visit(assignment.Expression);
-            if ((object) expression != (object) assignment.Expression)
+            if (expression != assignment.Expression)
                 return Expression.Bind(assignment.Member, expression);
             return assignment;
         }
@@ -247,7 +247,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual MemberMemberBinding VisitMemberMemberBinding(MemberMemberBinding binding)
         {
             IEnumerable<MemberBinding> bindings = VisitBindingList(binding.Bindings);
-            if ((object) bindings != (object) binding.Bindings)
+            if (bindings != binding.Bindings)
                 return Expression.MemberBind(binding.Member, bindings);
             return binding;
         }
@@ -255,7 +255,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual MemberListBinding VisitMemberListBinding(MemberListBinding binding)
         {
             IEnumerable<ElementInit> initializers = VisitElementInitializerList(binding.Initializers);
-            if ((object) initializers != (object) binding.Initializers)
+            if (initializers != binding.Initializers)
                 return Expression.ListBind(binding.Member, initializers);
             return binding;
         }
@@ -273,7 +273,7 @@ namespace Microsoft.ExpressionHandling
                 MemberBinding visited = VisitBinding(original[index]);
                 if (list != null)
                     list.Add(visited);
-                else if ((object) visited != (object) original[index])
+                else if (visited != original[index])
                 {
                     list = new List<MemberBinding>(count);
                     for (int j = 0; j < index; j++)
@@ -297,7 +297,7 @@ namespace Microsoft.ExpressionHandling
                 ElementInit visited = VisitElementInitializer(original[index]);
                 if (list != null)
                     list.Add(visited);
-                else if ((object) visited != (object) original[index])
+                else if (visited != original[index])
                 {
                     list = new List<ElementInit>(count);
                     for (int j = 0; j < index; j++)
@@ -319,7 +319,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual Expression VisitLambda(LambdaExpression lambda)
         {
             Expression body = Visit(lambda.Body);
-            if ((object) body != (object) lambda.Body)
+            if (body != lambda.Body)
                 return Expression.Lambda(lambda.Type, body, lambda.Parameters);
             return lambda;
         }
@@ -328,7 +328,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual NewExpression VisitNew(NewExpression nex)
         {
             IEnumerable<Expression> arguments = VisitExpressionList(nex.Arguments);
-            if ((object) arguments != (object) nex.Arguments)
+            if (arguments != nex.Arguments)
             {
                 // Members are present for anonymous types and must be passed again so the member
                 // mapping survives the rebuild.
@@ -345,7 +345,7 @@ namespace Microsoft.ExpressionHandling
             // NewExpression as MemberInit requires.
             NewExpression newExpression = VisitNew(init.NewExpression);
             IEnumerable<MemberBinding> bindings = VisitBindingList(init.Bindings);
-            if (((object) newExpression != (object) init.NewExpression) || ((object) bindings != (object) init.Bindings))
+            if ((newExpression != init.NewExpression) || (bindings != init.Bindings))
                 return Expression.MemberInit(newExpression, bindings);
             return init;
         }
@@ -354,7 +354,7 @@ namespace Microsoft.ExpressionHandling
         {
             NewExpression newExpression = VisitNew(init.NewExpression);
             IEnumerable<ElementInit> initializers = VisitElementInitializerList(init.Initializers);
-            if (((object) newExpression != (object) init.NewExpression) || ((object) initializers != (object) init.Initializers))
+            if ((newExpression != init.NewExpression) || (initializers != init.Initializers))
                 return Expression.ListInit(newExpression, initializers);
             return init;
         }
@@ -362,7 +362,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual Expression VisitNewArray(NewArrayExpression na)
         {
             IEnumerable<Expression> expressions = VisitExpressionList(na.Expressions);
-            if ((object) expressions != (object) na.Expressions)
+            if (expressions != na.Expressions)
             {
                 // For NewArrayBounds the visited expressions are dimension sizes, not elements.
                 // The element type always comes from the array type.
@@ -379,7 +379,7 @@ namespace Microsoft.ExpressionHandling
             // Visitors with side effects see that order.
             IEnumerable<Expression> arguments = VisitExpressionList(iv.Arguments);
             Expression expression = Visit(iv.Expression);
-            if (((object) arguments != (object) iv.Arguments) || ((object) expression != (object) iv.Expression))
+            if ((arguments != iv.Arguments) || (expression != iv.Expression))
                 return Expression.Invoke(expression, arguments);
             return iv;
         }
