@@ -26,8 +26,7 @@ namespace Microsoft.ExpressionHandling
         {
             if (exp == null)
                 return exp;
-            ExpressionType nodeType = exp.NodeType;
-            switch (nodeType)
+            switch (exp.NodeType)
             {
                 case ExpressionType.ArrayLength:
                 case ExpressionType.Convert:
@@ -90,7 +89,7 @@ namespace Microsoft.ExpressionHandling
                 default:
                     throw new ArgumentException(
                         string.Format(CultureInfo.CurrentUICulture, "Unhandled expression type: '{0}'",
-                            new object[] {exp.NodeType}));
+                            exp.NodeType));
             }
         }
 
@@ -99,8 +98,7 @@ namespace Microsoft.ExpressionHandling
         /// </summary>
         protected virtual MemberBinding VisitBinding(MemberBinding binding)
         {
-            var bindingType = binding.BindingType;
-            switch (bindingType)
+            switch (binding.BindingType)
             {
                 case MemberBindingType.Assignment:
                     return VisitMemberAssignment((MemberAssignment) binding);
@@ -111,7 +109,7 @@ namespace Microsoft.ExpressionHandling
                 default:
                     throw new ArgumentException(string.Format(CultureInfo.CurrentUICulture,
                         "Unhandled binding type '{0}'",
-                        new object[] {binding.BindingType}));
+                        binding.BindingType));
             }
         }
 
