@@ -213,8 +213,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual ReadOnlyCollection<Expression> VisitExpressionList(ReadOnlyCollection<Expression> original)
         {
             List<Expression> list = null;
-            int index = 0;
-            for (int count = original.Count; index < count; index++)
+            for (int index = 0, count = original.Count; index < count; index++)
             {
                 Expression visited = Visit(original[index]);
                 if (list != null)
@@ -265,8 +264,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual IEnumerable<MemberBinding> VisitBindingList(ReadOnlyCollection<MemberBinding> original)
         {
             List<MemberBinding> list = null;
-            int index = 0;
-            for (int count = original.Count; index < count; index++)
+            for (int index = 0, count = original.Count; index < count; index++)
             {
                 MemberBinding visited = VisitBinding(original[index]);
                 if (list != null)
@@ -289,8 +287,7 @@ namespace Microsoft.ExpressionHandling
         protected virtual IEnumerable<ElementInit> VisitElementInitializerList(ReadOnlyCollection<ElementInit> original)
         {
             List<ElementInit> list = null;
-            int index = 0;
-            for (int count = original.Count; index < count; index++)
+            for (int index = 0, count = original.Count; index < count; index++)
             {
                 ElementInit visited = VisitElementInitializer(original[index]);
                 if (list != null)
